@@ -1,0 +1,10 @@
+namespace jalletia
+{
+	#region Delegates
+	/// <summary>
+	/// Carries no arguments, so handlers get no details about what changed in the list.
+	/// </summary>
+	internal delegate void EventListChangedEventHandler();
+	#endregion
+
+}
