@@ -4,7 +4,9 @@ namespace jalletia
 	/// <summary>
 	/// Carries no arguments, so handlers get no details about what changed in the list.
 	/// </summary>
-	internal delegate void EventListChangedEventHandler();
+	internal delegate void EntryListChangedHandler();
+
+	internal delegate void ScheduleControlRegisteredEventHandler(Janus.Windows.Schedule.Schedule schedule);
 	#endregion
 
 }

@@ -642,7 +642,13 @@ namespace jalletia
         {
             string caption = string.Empty;
 
-            // DeleteEvent reads the list selection even while the calendar is shown.
+            // In the calendar views the selection is the picked appointment's entry.
+            if (!m_list.Visible)
+            {
+                if (SelectedEvent != null && DialogResult.Yes == MessageBox.Show(this, "Are you sure you want to delete the selected event?", "Delete Event", MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+                    m_agent.DeleteEvent(SelectedEvent);
+                return;
+            }
             if (m_list.SelectedItems == null)
                 return;
             else if (m_list.SelectedItems.Count == 1)
@@ -740,8 +746,8 @@ namespace jalletia
                 m_selectedEvent = value;
 
                 // Edit and Delete are enabled only for an entry that is not locked; with no
-                // selection both stay disabled. The Delete menu item is set separately, in
-                // contextMenuStrip1_Opening.
+                // selection both stay disabled. The Delete menu item follows DeleteButton when
+                // the menu opens, in contextMenuStrip1_Opening.
                 if (m_selectedEvent != null)
                 {
                     EditButton.Enabled = !m_selectedEvent.Locked;
@@ -850,7 +856,7 @@ namespace jalletia
 
         private void contextMenuStrip1_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            deleteToolStripMenuItem.Enabled = m_list.SelectedItems.Count > 0 ? true : false;
+            deleteToolStripMenuItem.Enabled = m_list.SelectedItems.Count > 0 && DeleteButton.Enabled;
         }
 		#endregion
 	}
