@@ -31,14 +31,10 @@ namespace Control4.Common.Driver
 	{
 		protected AgentBase(string id, string name, string company)
 		{
-			Id = id;
 			Name = name;
-			Company = company;
 		}
 
-		public string Id { get; private set; }
 		public string Name { get; private set; }
-		public string Company { get; private set; }
 		public Func<string, string> Driver { get; set; }
 
 		public abstract DriverEventList GetEvents();

@@ -181,6 +181,7 @@ namespace Designer
 			int frequency = Number(entry, "repeat/frequency");
 			int rate = Math.Max(1, Number(entry, "repeat/rate"));
 			int offset = Number(entry, "start/offset");
+			int offsetMinutes = Number(entry, "start/offset_minutes");
 			for (int k = 0; frequency != 0 || k == 0; k++)
 			{
 				DateTime day = frequency == 1 ? start.AddDays(k * rate) : frequency == 2 ? start.AddDays(7 * k * rate)
@@ -188,7 +189,7 @@ namespace Designer
 				if (day > end)
 					yield break;
 				int minutes = offset == 1 ? Sunrise(day) : offset == 2 ? Sunset(day) : 0;
-				yield return day.AddMinutes(minutes + Number(entry, "start/offset_minutes"));
+				yield return day.AddMinutes(minutes + offsetMinutes);
 			}
 		}
 	}

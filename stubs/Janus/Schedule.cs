@@ -209,7 +209,7 @@ namespace Janus.Windows.Schedule
 
 		private int DayCount
 		{
-			get { return (int)(DateRange.End - DateRange.Start).TotalDays + 1; }
+			get { return m_view == ScheduleView.Day ? 1 : m_view == ScheduleView.Week ? 7 : 7 * m_weeks; }
 		}
 
 		private Rectangle Cell(int index)
