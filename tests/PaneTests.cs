@@ -126,7 +126,9 @@ namespace Tests
 			Point appointment = new Point(5, 24 + lineHeight + 3);
 			Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, appointment.X, appointment.Y, 0));
 			Assert.True(Ui.Field<ToolBarButton>(view, "EditButton").Enabled);
-			Ui.WithDialogs(() => Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, appointment.X, appointment.Y, 0)),
+			MouseEventArgs twice = new MouseEventArgs(MouseButtons.Left, 2, appointment.X, appointment.Y, 0);
+			Ui.Raise(schedule, "OnMouseDown", twice);
+			Ui.WithDialogs(() => Ui.Raise(schedule, "OnMouseUp", twice),
 				Ui.Type("Porch light", "m_okButton"));
 			Assert.Equal("Porch light", Entries().Single(entry => entry.ID != walk.ID).Description);
 		}

@@ -95,6 +95,7 @@ namespace Janus.Windows.Schedule
 		private DateTime m_date = DateTime.Today;
 		private int m_weeks = 5;
 		private DateRange m_selectedDays = new DateRange(DateTime.Today, DateTime.Today);
+		private ScheduleAppointment m_doubleClicked;
 
 		public Schedule()
 		{
@@ -280,8 +281,7 @@ namespace Janus.Windows.Schedule
 						hit = list[j];
 				if (e.Clicks == 2 && hit != null)
 				{
-					if (AppointmentDoubleClick != null)
-						AppointmentDoubleClick(this, new AppointmentEventArgs(hit));
+					m_doubleClicked = hit;
 					return;
 				}
 				SelectedAppointments.Clear();
@@ -295,6 +295,19 @@ namespace Janus.Windows.Schedule
 				return;
 			}
 		}
+
+		/// <summary>
+		/// Raises the double-click once the button is up: a dialog opened while it is down takes
+		/// the button-up, and the control would count every later click as a double-click.
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			ScheduleAppointment hit = m_doubleClicked;
+			m_doubleClicked = null;
+			if (hit != null && AppointmentDoubleClick != null)
+				AppointmentDoubleClick(this, new AppointmentEventArgs(hit));
+		}
 	}
 
 	/// <summary>
@@ -304,6 +317,7 @@ namespace Janus.Windows.Schedule
 	{
 		private CalendarDayOfWeek m_firstDayOfWeek;
 		private CalendarSelectionStyle m_selectionStyle;
+		private bool m_doubleClicked;
 
 		public Calendar()
 		{
@@ -376,8 +390,20 @@ namespace Janus.Windows.Schedule
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
-			if (e.Clicks == 2 && HitTest(e.Location).HitArea == HitArea.Date)
+			m_doubleClicked = e.Clicks == 2 && HitTest(e.Location).HitArea == HitArea.Date;
+		}
+
+		/// <summary>
+		/// Raises the double-click once the button is up, as Schedule does.
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (m_doubleClicked)
+			{
+				m_doubleClicked = false;
 				OnDoubleClick(e);
+			}
 		}
 	}
 }
