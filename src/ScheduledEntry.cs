@@ -81,20 +81,20 @@ namespace jalletia
 					break;
 
 				// Sunrise and sunset entries sort by their actual minute: a sunrise of 360 with an
-				// offset of -15 gives "345".
+				// offset of -15 gives "0345", four digits so that the text sorts in time order.
 				case time_sorting_format:
 					switch (OffsetType)
 					{
 						case OffsetType.Midnight:
-							retVal = OffsetMinutes.ToString();
+							retVal = OffsetMinutes.ToString("D4");
 							break;
 
 						case OffsetType.Sunrise:
-							retVal = (OffsetMinutes+m_sunriseTime).ToString();
+							retVal = (OffsetMinutes+m_sunriseTime).ToString("D4");
 							break;
 
 						case OffsetType.Sunset:
-							retVal = (OffsetMinutes+m_sunsetTime).ToString();
+							retVal = (OffsetMinutes+m_sunsetTime).ToString("D4");
 							break;
 					}
 					break;

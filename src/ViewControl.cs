@@ -649,7 +649,7 @@ namespace jalletia
                     m_agent.DeleteEvent(SelectedEvent);
                 return;
             }
-            if (m_list.SelectedItems == null)
+            if (m_list.SelectedItems.Count == 0)
                 return;
             else if (m_list.SelectedItems.Count == 1)
                 caption = "Are you sure you want to delete the selected event?";
@@ -808,11 +808,6 @@ namespace jalletia
 				    if (voc != null)
 					    SelectedEvent = m_agent.GetEntry(voc.EventID);
 			    }
-                else
-                {
-                    // no event is selected, so add one to the selected day
-                    m_agent.AddEntry(m_schedule.SelectedDays.Start);
-                }
 		    }
 	    }
 

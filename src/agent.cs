@@ -358,7 +358,7 @@ namespace jalletia
 			EditEntryForm entryFormEdit = new EditEntryForm();
 		    entryFormEdit.ScheduledEntries = this.GetArrayOfEntries();
 
-			entryFormEdit.StartDate = useTime ? dateRange.Start : dateRange.Start + new TimeSpan(0, 0, 0);
+			entryFormEdit.StartDate = useTime ? dateRange.Start : dateRange.Start.Date;
 			entryFormEdit.Rate = 1;
 			entryFormEdit.Frequency = Frequency.Daily;
 			entryFormEdit.EndDate = (DateTime)dateRange.End;

@@ -55,7 +55,7 @@ namespace Tests
 			ScheduledEntry entry = new ScheduledEntry(360, 1100);
 			entry.OffsetType = OffsetType.Sunrise;
 			entry.OffsetMinutes = -15;
-			Assert.Equal("345", entry.ToString("timeSorting"));
+			Assert.Equal("0345", entry.ToString("timeSorting"));
 			entry.OffsetType = OffsetType.Sunset;
 			Assert.Equal("1085", entry.ToString("timeSorting"));
 		}

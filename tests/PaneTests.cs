@@ -118,8 +118,11 @@ namespace Tests
 
 			int lineHeight = schedule.Font.Height + 2;
 			Point emptySpot = new Point(schedule.Width / 7 + 5, 24 + (schedule.Height - 24) / 5 - 3);
-			Ui.WithDialogs(() => Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, emptySpot.X, emptySpot.Y, 0)),
-				Ui.Type("Walk", "m_okButton"));
+			Ui.WithDialogs(() =>
+			{
+				Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, emptySpot.X, emptySpot.Y, 0));
+				Ui.Click(view, "m_leftToolBar", "NewButton");
+			}, Ui.Type("Walk", "m_okButton"));
 			ScheduledEntry walk = Entries().Single(entry => entry.Description == "Walk");
 			Assert.Equal(schedule.DateRange.Start.AddDays(1), walk.StartDate);
 
@@ -145,12 +148,17 @@ namespace Tests
 			ToolBarButton delete = Ui.Field<ToolBarButton>(view, "DeleteButton");
 			ToolStripItem deleteItem = Ui.Field<ToolStripItem>(view, "deleteToolStripMenuItem");
 			Assert.False(edit.Enabled || delete.Enabled);
+			ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(view, "contextMenuStrip1");
 			list.Items[1].Selected = true;
-			Ui.Raise(Ui.Field<ContextMenuStrip>(view, "contextMenuStrip1"), "OnOpening", new System.ComponentModel.CancelEventArgs());
+			Ui.Raise(menu, "OnOpening", new System.ComponentModel.CancelEventArgs());
 			Assert.False(edit.Enabled || delete.Enabled || deleteItem.Enabled);
 			list.Items[1].Selected = false;
 			list.Items[0].Selected = true;
 			Assert.True(edit.Enabled && delete.Enabled);
+			Ui.Raise(menu, "OnOpening", new System.ComponentModel.CancelEventArgs());
+			list.Items[0].Selected = false;
+			Ui.WithDialogs(deleteItem.PerformClick);
+			list.Items[0].Selected = true;
 
 			Ui.WithDialogs(() => Ui.Click(view, "m_leftToolBar", "DeleteButton"), Ui.Answer(DialogResult.No));
 			Assert.Equal(3, Entries().Length);

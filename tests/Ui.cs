@@ -32,8 +32,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Runs action; each step runs on the next dialog it opens. A dialog that no step handles
-		/// is cancelled after five seconds, and the test fails unless every step ran.
+		/// Runs action; each step runs on the next dialog it opens. The test fails unless every
+		/// step ran, and a dialog that no step handles is cancelled after five seconds and fails it.
 		/// </summary>
 		public static void WithDialogs(Action action, params Action<Form>[] steps)
 		{
@@ -41,6 +41,7 @@ namespace Tests
 			List<Form> before = new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms));
 			Form handled = null;
 			int ticks = 0;
+			bool unhandled = false;
 			Timer timer = new Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
@@ -56,7 +57,10 @@ namespace Tests
 					top.BeginInvoke((MethodInvoker)delegate { step(top); });
 				}
 				else if (++ticks > 100)
+				{
 					top.DialogResult = DialogResult.Cancel;
+					unhandled = true;
+				}
 			};
 			timer.Start();
 			try
@@ -68,6 +72,7 @@ namespace Tests
 				timer.Dispose();
 			}
 			Assert.Empty(queue);
+			Assert.False(unhandled);
 		}
 
 		public static Action<Form> Type(string name, string button)
