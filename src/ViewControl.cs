@@ -40,8 +40,8 @@ namespace jalletia
         private System.Windows.Forms.ToolBarButton EditButton;
         private System.Windows.Forms.ToolBarButton DeleteButton;
         private DoubleBufferedPanel m_toolBarPanel;
-        private System.Windows.Forms.ToolBar m_rightToolBar;
         private System.Windows.Forms.ToolBar m_leftToolBar;
+        private System.Windows.Forms.ToolBar m_rightToolBar;
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
         private System.Windows.Forms.ToolStripMenuItem addToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
@@ -115,13 +115,13 @@ namespace jalletia
             this.m_sunriseLabel = new System.Windows.Forms.Label();
             this.m_clientPanel = new System.Windows.Forms.Panel();
             this.m_toolBarPanel = new Control4.Designer.Controls.DoubleBufferedPanel();
-            this.m_rightToolBar = new System.Windows.Forms.ToolBar();
+            this.m_leftToolBar = new System.Windows.Forms.ToolBar();
             this.ListButton = new System.Windows.Forms.ToolBarButton();
             this.DayButton = new System.Windows.Forms.ToolBarButton();
             this.WeekButton = new System.Windows.Forms.ToolBarButton();
             this.MonthButton = new System.Windows.Forms.ToolBarButton();
             this.m_images = new System.Windows.Forms.ImageList(this.components);
-            this.m_leftToolBar = new System.Windows.Forms.ToolBar();
+            this.m_rightToolBar = new System.Windows.Forms.ToolBar();
             this.NewButton = new System.Windows.Forms.ToolBarButton();
             this.EditButton = new System.Windows.Forms.ToolBarButton();
             this.DeleteButton = new System.Windows.Forms.ToolBarButton();
@@ -327,8 +327,8 @@ namespace jalletia
             // 
             // m_toolBarPanel
             // 
-            this.m_toolBarPanel.Controls.Add(this.m_rightToolBar);
             this.m_toolBarPanel.Controls.Add(this.m_leftToolBar);
+            this.m_toolBarPanel.Controls.Add(this.m_rightToolBar);
             this.m_toolBarPanel.Dock = System.Windows.Forms.DockStyle.Top;
             this.m_toolBarPanel.Location = new System.Drawing.Point(0, 0);
             this.m_toolBarPanel.Name = "m_toolBarPanel";
@@ -336,26 +336,26 @@ namespace jalletia
             this.m_toolBarPanel.TabIndex = 10;
             this.m_toolBarPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.OnPaintToolbarPanel);
             // 
-            // m_rightToolBar
+            // m_leftToolBar
             // 
-            this.m_rightToolBar.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
+            this.m_leftToolBar.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
             this.ListButton,
             this.DayButton,
             this.WeekButton,
             this.MonthButton});
-            this.m_rightToolBar.Cursor = System.Windows.Forms.Cursors.Default;
-            this.m_rightToolBar.Divider = false;
-            this.m_rightToolBar.Dock = System.Windows.Forms.DockStyle.None;
-            this.m_rightToolBar.DropDownArrows = true;
-            this.m_rightToolBar.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.m_rightToolBar.ImageList = this.m_images;
-            this.m_rightToolBar.Location = new System.Drawing.Point(4, 1);
-            this.m_rightToolBar.Name = "m_rightToolBar";
-            this.m_rightToolBar.ShowToolTips = true;
-            this.m_rightToolBar.Size = new System.Drawing.Size(350, 26);
-            this.m_rightToolBar.TabIndex = 9;
-            this.m_rightToolBar.TextAlign = System.Windows.Forms.ToolBarTextAlign.Right;
-            this.m_rightToolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.OnToolBarButtonClicked);
+            this.m_leftToolBar.Cursor = System.Windows.Forms.Cursors.Default;
+            this.m_leftToolBar.Divider = false;
+            this.m_leftToolBar.Dock = System.Windows.Forms.DockStyle.None;
+            this.m_leftToolBar.DropDownArrows = true;
+            this.m_leftToolBar.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.m_leftToolBar.ImageList = this.m_images;
+            this.m_leftToolBar.Location = new System.Drawing.Point(4, 1);
+            this.m_leftToolBar.Name = "m_leftToolBar";
+            this.m_leftToolBar.ShowToolTips = true;
+            this.m_leftToolBar.Size = new System.Drawing.Size(350, 26);
+            this.m_leftToolBar.TabIndex = 9;
+            this.m_leftToolBar.TextAlign = System.Windows.Forms.ToolBarTextAlign.Right;
+            this.m_leftToolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.OnToolBarButtonClicked);
             // 
             // ListButton
             // 
@@ -400,26 +400,26 @@ namespace jalletia
             this.m_images.Images.SetKeyName(7, "");
             this.m_images.Images.SetKeyName(8, "");
             // 
-            // m_leftToolBar
+            // m_rightToolBar
             // 
-            this.m_leftToolBar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.m_leftToolBar.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
+            this.m_rightToolBar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.m_rightToolBar.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
             this.NewButton,
             this.EditButton,
             this.DeleteButton});
-            this.m_leftToolBar.Cursor = System.Windows.Forms.Cursors.Default;
-            this.m_leftToolBar.Divider = false;
-            this.m_leftToolBar.Dock = System.Windows.Forms.DockStyle.None;
-            this.m_leftToolBar.DropDownArrows = true;
-            this.m_leftToolBar.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.m_leftToolBar.ImageList = this.m_images;
-            this.m_leftToolBar.Location = new System.Drawing.Point(504, 1);
-            this.m_leftToolBar.Name = "m_leftToolBar";
-            this.m_leftToolBar.ShowToolTips = true;
-            this.m_leftToolBar.Size = new System.Drawing.Size(192, 26);
-            this.m_leftToolBar.TabIndex = 9;
-            this.m_leftToolBar.TextAlign = System.Windows.Forms.ToolBarTextAlign.Right;
-            this.m_leftToolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.OnToolBarButtonClicked);
+            this.m_rightToolBar.Cursor = System.Windows.Forms.Cursors.Default;
+            this.m_rightToolBar.Divider = false;
+            this.m_rightToolBar.Dock = System.Windows.Forms.DockStyle.None;
+            this.m_rightToolBar.DropDownArrows = true;
+            this.m_rightToolBar.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.m_rightToolBar.ImageList = this.m_images;
+            this.m_rightToolBar.Location = new System.Drawing.Point(504, 1);
+            this.m_rightToolBar.Name = "m_rightToolBar";
+            this.m_rightToolBar.ShowToolTips = true;
+            this.m_rightToolBar.Size = new System.Drawing.Size(192, 26);
+            this.m_rightToolBar.TabIndex = 9;
+            this.m_rightToolBar.TextAlign = System.Windows.Forms.ToolBarTextAlign.Right;
+            this.m_rightToolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.OnToolBarButtonClicked);
             // 
             // NewButton
             // 

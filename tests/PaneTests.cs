@@ -105,15 +105,15 @@ namespace Tests
 			m_agent.AddEntryCmd(daily);
 			ViewControl view = View();
 			Schedule schedule = Ui.Field<Schedule>(view, "m_schedule");
-			Ui.Click(view, "m_rightToolBar", "WeekButton");
+			Ui.Click(view, "m_leftToolBar", "WeekButton");
 			Assert.True(Ui.Field<ToolBarButton>(view, "WeekButton").Pushed);
 			Assert.Equal(7, schedule.Appointments.Count);
 			for (int i = 0; i < 7; i++)
 				Assert.Equal(schedule.DateRange.Start.AddDays(i).AddHours(10), ((EventOccurrence)schedule.Appointments[i].Tag).DateTime);
 
-			Ui.Click(view, "m_rightToolBar", "DayButton");
+			Ui.Click(view, "m_leftToolBar", "DayButton");
 			Assert.Single(schedule.Appointments);
-			Ui.Click(view, "m_rightToolBar", "MonthButton");
+			Ui.Click(view, "m_leftToolBar", "MonthButton");
 			Assert.Equal(35, schedule.Appointments.Count);
 
 			int lineHeight = schedule.Font.Height + 2;
@@ -121,7 +121,7 @@ namespace Tests
 			Ui.WithDialogs(() =>
 			{
 				Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, emptySpot.X, emptySpot.Y, 0));
-				Ui.Click(view, "m_leftToolBar", "NewButton");
+				Ui.Click(view, "m_rightToolBar", "NewButton");
 			}, Ui.Type("Walk", "m_okButton"));
 			ScheduledEntry walk = Entries().Single(entry => entry.Description == "Walk");
 			Assert.Equal(schedule.DateRange.Start.AddDays(1), walk.StartDate);
@@ -160,20 +160,20 @@ namespace Tests
 			Ui.WithDialogs(deleteItem.PerformClick);
 			list.Items[0].Selected = true;
 
-			Ui.WithDialogs(() => Ui.Click(view, "m_leftToolBar", "DeleteButton"), Ui.Answer(DialogResult.No));
+			Ui.WithDialogs(() => Ui.Click(view, "m_rightToolBar", "DeleteButton"), Ui.Answer(DialogResult.No));
 			Assert.Equal(3, Entries().Length);
 
-			Ui.Click(view, "m_rightToolBar", "DayButton");
+			Ui.Click(view, "m_leftToolBar", "DayButton");
 			Schedule schedule = Ui.Field<Schedule>(view, "m_schedule");
 			int lineHeight = schedule.Font.Height + 2;
 			Ui.Raise(schedule, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 24 + 2 * lineHeight + 3, 0));
-			Ui.WithDialogs(() => Ui.Click(view, "m_leftToolBar", "DeleteButton"), Ui.Answer(DialogResult.Yes));
+			Ui.WithDialogs(() => Ui.Click(view, "m_rightToolBar", "DeleteButton"), Ui.Answer(DialogResult.Yes));
 			Assert.Equal(new[] { "Porch", "Alarm" }, Entries().Select(entry => entry.Description));
 
-			Ui.Click(view, "m_rightToolBar", "ListButton");
+			Ui.Click(view, "m_leftToolBar", "ListButton");
 			Ui.Until(() => list.Items.Count == 2);
 			list.Items[0].Selected = true;
-			Ui.WithDialogs(() => Ui.Click(view, "m_leftToolBar", "DeleteButton"), Ui.Answer(DialogResult.Yes));
+			Ui.WithDialogs(() => Ui.Click(view, "m_rightToolBar", "DeleteButton"), Ui.Answer(DialogResult.Yes));
 			Assert.Equal("Alarm", Entries().Single().Description);
 		}
 
@@ -204,7 +204,7 @@ namespace Tests
 		{
 			m_agent.AddEntryCmd(Ui.Entry("Porch", OffsetType.Midnight, 60, DateTime.Today));
 			ViewControl view = View();
-			Ui.WithDialogs(() => Ui.Click(view, "m_leftToolBar", "NewButton"),
+			Ui.WithDialogs(() => Ui.Click(view, "m_rightToolBar", "NewButton"),
 				Ui.Type(" ", "m_okButton"), Ui.Answer(DialogResult.OK),
 				Ui.Type("Porch", "m_okButton"), Ui.Answer(DialogResult.OK),
 				Ui.Type("Garage", "m_cancelButton"));
