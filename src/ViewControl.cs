@@ -663,9 +663,9 @@ namespace jalletia
             // afterwards through EntryListChanged.
             foreach (ListViewItem item in m_list.SelectedItems)
             {
-                ScheduledEntry voc = item.Tag as ScheduledEntry;
-                if (voc != null)
-                    m_agent.DeleteEvent(voc);
+                ScheduledEntry entry = item.Tag as ScheduledEntry;
+                if (entry != null)
+                    m_agent.DeleteEvent(entry);
             }
         }
 
@@ -804,9 +804,9 @@ namespace jalletia
 			    // is looked up by the occurrence's EventID.
 			    if (m_schedule.SelectedAppointments.Count > 0)
 			    {
-				    EventOccurrence voc = m_schedule.SelectedAppointments[0].Tag as EventOccurrence;
-				    if (voc != null)
-					    SelectedEvent = m_agent.GetEntry(voc.EventID);
+				    EventOccurrence occurrence = m_schedule.SelectedAppointments[0].Tag as EventOccurrence;
+				    if (occurrence != null)
+					    SelectedEvent = m_agent.GetEntry(occurrence.EventID);
 			    }
 		    }
 	    }
@@ -823,9 +823,9 @@ namespace jalletia
         {
             if (m_list.SelectedItems.Count > 0)
             {
-                ScheduledEntry voc = m_list.SelectedItems[0].Tag as ScheduledEntry;
-                if (voc != null)
-                    m_agent.EditEntry(voc);
+                ScheduledEntry entry = m_list.SelectedItems[0].Tag as ScheduledEntry;
+                if (entry != null)
+                    m_agent.EditEntry(entry);
             }
         }
 

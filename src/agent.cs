@@ -247,11 +247,11 @@ namespace jalletia
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(data);
 
-				XmlNode te = doc.SelectSingleNode(@"//event");
-				if (te != null)
+				XmlNode eventNode = doc.SelectSingleNode(@"//event");
+				if (eventNode != null)
 				{
 					entry = new ScheduledEntry();
-					entry.FromXml(te);
+					entry.FromXml(eventNode);
 				}
 			}
 
@@ -265,7 +265,7 @@ namespace jalletia
 		/// <param name="toDate">End date</param>
 		public ArrayList GetEventOccurrences(DateTime fromDate, DateTime toDate)
 		{
-			ArrayList parray = new ArrayList();
+			ArrayList occurrences = new ArrayList();
 
 			DriverCommand getEntryOccurrenciesCmd = new DriverCommand("GET_ENTRY_OCCURRENCES");
 			getEntryOccurrenciesCmd.AddStaticParameter("FROM_YEAR", "INT", fromDate.Year.ToString());
@@ -287,12 +287,12 @@ namespace jalletia
 				{
 					EventOccurrence eo = new EventOccurrence();
 					eo.FromXml(node);
-					parray.Add(eo);
+					occurrences.Add(eo);
 				}
 
 			}
 
-			return parray;
+			return occurrences;
 		}
 
         /// <summary>
