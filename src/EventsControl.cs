@@ -134,7 +134,7 @@ namespace jalletia
 				ListViewItem item = new ListViewItem(new string[] { entry.Description, entry.ToString("time")});
 					
 				// The tag lets SelectedIndexChanged recover the entry from the row.
-				item.Tag = entry as Object;
+				item.Tag = entry;
 				m_list.Items.Add(item);
 			}
 

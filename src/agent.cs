@@ -361,7 +361,7 @@ namespace jalletia
 			entryFormEdit.StartDate = useTime ? dateRange.Start : dateRange.Start.Date;
 			entryFormEdit.Rate = 1;
 			entryFormEdit.Frequency = Frequency.Daily;
-			entryFormEdit.EndDate = (DateTime)dateRange.End;
+			entryFormEdit.EndDate = dateRange.End;
 			entryFormEdit.UpdateUIState();
 
 			if (entryFormEdit.ShowDialog() == DialogResult.OK)
