@@ -196,7 +196,7 @@ namespace Janus.Windows.Schedule
 				if (m_view == ScheduleView.Day)
 					return new DateRange(start, start);
 				start = start.AddDays(-(((int)start.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
-				return new DateRange(start, start.AddDays((m_view == ScheduleView.Week ? 7 : 7 * m_weeks) - 1));
+				return new DateRange(start, start.AddDays(DayCount - 1));
 			}
 		}
 
